@@ -62,6 +62,15 @@ internal sealed class UpdateManifest
 }
 
 /// <summary>
+/// A package file named by the manifest; the updater checks the file against its SHA-256.
+/// </summary>
+internal class UpdatePackage
+{
+    [JsonPropertyName("sha256")]
+    public string Sha256 { get; set; } = string.Empty;
+}
+
+/// <summary>
 /// A patch package that applies only to an installation at FromVersion.
 /// </summary>
 internal sealed class UpdateDeltaPackage : UpdatePackage
@@ -143,76 +152,4 @@ internal sealed class DownloadedUpdatePackage
     internal bool IsDelta { get; init; }
     internal string Path { get; init; } = string.Empty;
     internal string BaseVersion { get; init; } = string.Empty;
-}
-
-internal static class UpdateSecurity
-{
-    internal const string PublicKeyResourceName = "SyneRex.UpdatePublicKey.pem";
-
-    internal static bool VerifyManifestSignature(ReadOnlySpan<byte> manifestBytes, string signatureBase64)
-    {
-        byte[] signature;
-        try
-        {
-            signature = Convert.FromBase64String(signatureBase64.Trim());
-        }
-        catch (FormatException)
-        {
-            // A signature that is not valid base64 counts as a failed check instead of throwing.
-            return false;
-        }
-
-        using RSA rsa = RSA.Create();
-        // A missing key resource throws InvalidOperationException rather than returning false.
-        rsa.ImportFromPem(ReadPublicKeyPem());
-        return rsa.VerifyData(manifestBytes, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-    }
-
-    internal static async Task<string> ComputeSha256Async(string path, CancellationToken cancellationToken)
-    {
-        await using FileStream stream = new(path, FileMode.Open, FileAccess.Read, FileShare.Read, 1024 * 1024, FileOptions.Asynchronous | FileOptions.SequentialScan);
-        using SHA256 sha = SHA256.Create();
-        byte[] hash = await sha.ComputeHashAsync(stream, cancellationToken);
-        // Returns 64 uppercase hex digits with no separators, already in the form NormalizeSha256
-        // produces.
-        return Convert.ToHexString(hash);
-    }
-
-    internal static bool Sha256Equals(string actual, string expected)
-    {
-        string normalizedActual = NormalizeSha256(actual);
-        string normalizedExpected = NormalizeSha256(expected);
-        // Case and non-hex characters such as spaces or dashes are ignored. Anything that does not
-        // leave exactly 64 hex digits is a mismatch, never an exception.
-        if (normalizedActual.Length != 64 || normalizedExpected.Length != 64)
-        {
-            return false;
-        }
-
-        byte[] actualBytes = Convert.FromHexString(normalizedActual);
-        byte[] expectedBytes = Convert.FromHexString(normalizedExpected);
-        // The comparison time does not depend on where the digests first differ.
-        return CryptographicOperations.FixedTimeEquals(actualBytes, expectedBytes);
-    }
-
-    internal static string NormalizeSha256(string value)
-    {
-        // A null value yields an empty string.
-        return new string((value ?? string.Empty)
-            .Where(Uri.IsHexDigit)
-            .Select(char.ToUpperInvariant)
-            .ToArray());
-    }
-
-    private static string ReadPublicKeyPem()
-    {
-        using Stream? stream = typeof(UpdateSecurity).Assembly.GetManifestResourceStream(PublicKeyResourceName);
-        if (stream == null)
-        {
-            throw new InvalidOperationException($"Embedded update public key not found: {PublicKeyResourceName}");
-        }
-
-        using StreamReader reader = new(stream);
-        return reader.ReadToEnd();
-    }
 }

@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Builds the solution and runs every test, starting Xvfb first when no display is set.
+set -euo pipefail
+cd "$(dirname "$0")"
+if [ -z "${DISPLAY:-}" ]; then
+  Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &
+  xvfb=$!
+  trap 'kill $xvfb' EXIT
+  export DISPLAY=:99
+  sleep 1
+fi
+dotnet test SyneRex.slnx
