@@ -1010,5 +1010,17 @@ namespace SyneRex
         private System.Windows.Forms.ComboBox comboPhysicalSingleRunBtnType;
         private System.Windows.Forms.Button lblPhysicalSingleRunButton;
         private System.Windows.Forms.ComboBox comboPhysicalSingleRunInput;
+
+        public MainForm()
+        {
+            InitializeComponent();
+            foreach (ProgramOperationTypeOption option in ProgramOperationTypeOptions)
+            {
+                int rowIndex = dgvProgramTypes.Rows.Add(option.Type, option.Description);
+                dgvProgramTypes.Rows[rowIndex].Tag = option;
+            }
+
+            UpdateProgramUsageMonitor();
+        }
     }
 }

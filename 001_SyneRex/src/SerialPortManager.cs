@@ -1,7 +1,4 @@
-using SyneRex.Config;
 using SyneRex.Hardware;
-using SyneRex.Motion;
-using MvCameraControl;
 using OpenCvSharp;
 using System;
 using System.Collections.Concurrent;

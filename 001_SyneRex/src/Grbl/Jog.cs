@@ -1,0 +1,9 @@
+namespace SyneRex.Grbl
+{
+    /// <summary>
+    /// Jog control for moving the axes by hand.
+    /// </summary>
+    public class Jog : UserControl
+    {
+    }
+}

@@ -1,0 +1,16 @@
+namespace SyneRex
+{
+    /// <summary>
+    /// 程序入口。
+    /// </summary>
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+    }
+}

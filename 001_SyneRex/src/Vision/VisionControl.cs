@@ -1,0 +1,9 @@
+namespace SyneRex.Vision
+{
+    /// <summary>
+    /// Camera view control.
+    /// </summary>
+    public class VisionControl : UserControl
+    {
+    }
+}
