@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Builds the solution and runs every test, starting Xvfb first when no display is set.
+# Builds the solution and runs every test, starting Xvfb first when no display is set. The serial
+# link tests need the pty stand-in stubs/ptyioctl.so preloaded, and socat.
 set -euo pipefail
 cd "$(dirname "$0")"
 if [ -z "${DISPLAY:-}" ]; then
@@ -9,4 +10,5 @@ if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:99
   sleep 1
 fi
-dotnet test SyneRex.slnx
+gcc -shared -fPIC -o stubs/ptyioctl.so stubs/ptyioctl.c -ldl
+LD_PRELOAD="$PWD/stubs/ptyioctl.so" dotnet test SyneRex.slnx

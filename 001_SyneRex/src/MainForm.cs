@@ -1014,6 +1014,10 @@ namespace SyneRex
         public MainForm()
         {
             InitializeComponent();
+            serial = new SerialPortManager();
+            serial.OnConnected += ShowMachineConnectionLater;
+            serial.OnDisconnected += () => ShowMachineConnectionLater(null);
+            ShowMachineConnection(null);
             foreach (ProgramOperationTypeOption option in ProgramOperationTypeOptions)
             {
                 int rowIndex = dgvProgramTypes.Rows.Add(option.Type, option.Description);

@@ -637,7 +637,7 @@ namespace SyneRex
 
             TimeSpan diff = DateTime.UtcNow - _lastHeartbeatUtc;
             bool heartbeatTimedOut = diff > HeartbeatTimeout;
-            _ = heartbeatTimedOut;
+            if (heartbeatTimedOut) HandleDisconnect();
         }
 
         /// <summary>
