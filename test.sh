@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 if [ -z "${DISPLAY:-}" ]; then
   Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &
   xvfb=$!
-  trap 'kill $xvfb' EXIT
+  trap 'kill $xvfb 2>/dev/null || true' EXIT
   export DISPLAY=:99
   sleep 1
 fi
