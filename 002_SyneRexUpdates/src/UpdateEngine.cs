@@ -16,6 +16,11 @@ namespace SyneRex.Updates
         private const int SilentRetryDelayMs = 500;
         private const int SilentRetryTimeoutMs = 30000;
 
+        /// <summary>
+        /// How often the host process is checked while the updater waits for it to exit.
+        /// </summary>
+        private const int HostExitPollDelayMs = 100;
+
         private readonly UpdaterOptions options;
 
         internal UpdateEngine(UpdaterOptions options)
@@ -68,9 +73,14 @@ namespace SyneRex.Updates
                 return;
             }
 
+            // Under Mono WaitForExit returns at once for a process that is not the caller's child,
+            // and the host never is; HasExited does turn true when it ends.
             using (host)
             {
-                host.WaitForExit();
+                while (!host.HasExited)
+                {
+                    Thread.Sleep(HostExitPollDelayMs);
+                }
             }
         }
 

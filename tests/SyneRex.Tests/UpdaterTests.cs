@@ -37,6 +37,25 @@ public sealed class UpdaterTests : IDisposable
         Assert.Equal("added", File.ReadAllText(Path.Combine(appDir, "Config", "added.json")));
     }
 
+    /// <summary>
+    /// The host starts the updater, so the host is never the updater's child: the test's host is
+    /// the orphaned background job of a shell, and its pid is what the shell prints.
+    /// </summary>
+    [Fact]
+    public void WaitsForAHostThatIsNotItsChild()
+    {
+        string sha = WritePackage();
+        WriteSignedManifest($$$"""{"latestVersion":"1.2.3","win10":{"sha256":"{{{sha}}}"}}""");
+        Stopwatch watch = Stopwatch.StartNew();
+        using Process shell = Process.Start(new ProcessStartInfo("sh", "-c \"sleep 2 >/dev/null & echo $!\"") { UseShellExecute = false, RedirectStandardOutput = true })!;
+        string hostPid = shell.StandardOutput.ReadLine()!;
+
+        Run(Args("--pid", hostPid));
+
+        Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(2), "the update ran while the host was still running");
+        Assert.Equal("new", File.ReadAllText(Path.Combine(appDir, "SyneRex.exe")));
+    }
+
     [Fact]
     public void BaseVersionChoosesTheMatchingDelta()
     {
