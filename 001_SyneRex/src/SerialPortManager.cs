@@ -428,7 +428,9 @@ namespace SyneRex
                 if (n <= 0) return;
 
                 byte[] temp = new byte[n];
-                _serialPort.Read(temp, 0, n);
+                // Read can return fewer bytes than BytesToRead reported; only those are kept.
+                n = _serialPort.Read(temp, 0, n);
+                Array.Resize(ref temp, n);
                 _log.LogHex("RX-", temp);
                 RaiseComLog($"RX bytes={n}");
 

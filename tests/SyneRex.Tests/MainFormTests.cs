@@ -55,6 +55,12 @@ public sealed class MainFormTests : IDisposable
         Select("dgvProgramSequence", 0);
         SetParam("condition", "3");
         Assert.Equal("变量 0 <= 0 → 本行", Column("dgvProgramSequence", "colProgramSeqSummary")[0]);
+
+        // Deleting the shown step leaves the param grid's old row index on a step that followed it.
+        AddStep("var_assign");
+        Select("dgvProgramSequence", 0);
+        Click("btnProgramSeqDelete");
+        Assert.Equal(new[] { "变量 0 + 7", "变量 0 = 0" }, Column("dgvProgramSequence", "colProgramSeqSummary"));
     }
 
     [Theory]
