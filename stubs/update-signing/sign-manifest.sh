@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Stand-in for the maker's release signing: signs an update manifest with the stand-in private
-# key beside this script (its public half is 002_SyneRexUpdates/UpdatePublicKey.pem).
+# key beside this script (its public half is SyneRexUpdates/UpdatePublicKey.pem).
 # Writes base64 RSA-SHA256 (PKCS#1 v1.5) over the manifest's exact bytes to MANIFEST.sig.
 # Usage: sign-manifest.sh MANIFEST [SIGNATURE]
 set -euo pipefail
