@@ -1,11 +1,7 @@
 using SyneRex.Hardware;
-using OpenCvSharp;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Drawing.Imaging;
 using System.IO.Ports;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Timer = System.Threading.Timer;
 namespace SyneRex
@@ -193,8 +189,6 @@ namespace SyneRex
             // command's result visible.
             _lastResult = RESULT_STATUS.RES_FAIL;
             _lastResultPayload = Array.Empty<byte>();
-
-            string hex = BitConverter.ToString(data).Replace("-", " ");
 
             bool sentOk = SendCommand(0x01, data);
 
@@ -637,9 +631,7 @@ namespace SyneRex
         {
             if (!IsPortOpen || !IsConnected) return;
 
-            TimeSpan diff = DateTime.UtcNow - _lastHeartbeatUtc;
-            bool heartbeatTimedOut = diff > HeartbeatTimeout;
-            if (heartbeatTimedOut) HandleDisconnect();
+            if (DateTime.UtcNow - _lastHeartbeatUtc > HeartbeatTimeout) HandleDisconnect();
         }
 
         /// <summary>
