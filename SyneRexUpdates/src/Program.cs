@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using SyneRex.Updates;
 
 namespace SyneRex.Updates;
 

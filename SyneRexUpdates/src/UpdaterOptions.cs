@@ -148,8 +148,7 @@ namespace SyneRex.Updates
                 // The base version must be strictly older than the target. For example, base 2.1
                 // with target 2.1 is rejected.
                 if (!UpdateVersion.TryParse(BaseVersion, out Version? baseVersion) ||
-                    !UpdateVersion.TryParse(Version, out Version? actualTargetVersion) ||
-                    baseVersion >= actualTargetVersion)
+                    baseVersion >= targetVersion)
                 {
                     throw new ArgumentException("The delta base version is invalid.");
                 }

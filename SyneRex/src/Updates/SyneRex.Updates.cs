@@ -1,4 +1,3 @@
-using System.Security.Cryptography;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -114,7 +113,7 @@ internal static class UpdateVersion
         }
 
         // Version.TryParse needs at least two components, so a bare "7" becomes "7.0".
-        if (normalized.Count(ch => ch == '.') + 1 == 1)
+        if (!normalized.Contains('.'))
         {
             normalized += ".0";
         }
