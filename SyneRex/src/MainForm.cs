@@ -367,7 +367,7 @@ namespace SyneRex
         private const double RAnglePulseEquivalentScale = 1000d;
 
         // ── 物理系统按钮 ──
-        private const uint SystemButtonInputUnused = 4294967295u;
+        private const uint SystemButtonInputUnused = uint.MaxValue;
         private const uint PhysicalXInputCount = 40u;
         /// <summary>
         /// Button types: 0 momentary, 1 hold, 2 reset count.
@@ -451,8 +451,8 @@ namespace SyneRex
         /// uint.MaxValue as a jump target means the current row (ProgramJumpTargetCurrentRowText)
         /// rather than a row number.
         /// </summary>
-        private const uint ProgramJumpIfInputCurrentRowTarget = 4294967295u;
-        private const uint ProgramOpFlashMagic = 1297368911u;
+        private const uint ProgramJumpIfInputCurrentRowTarget = uint.MaxValue;
+        private const uint ProgramOpFlashMagic = 0x4D54474Fu;
         private const ushort ProgramOpFlashVersion = 1;
         /// <summary>
         /// Size of the flash header that comes before the operation data. Magic and version are
